@@ -308,8 +308,8 @@ namespace WPFExcelReport
                 SetData.Clear();
                 SetData.Merge(tbABPOS);
 
-                SetProd.Merge(tbABPOS);  //加载生产入库用数据集
                 SetProd.Clear();
+                SetProd.Merge(tbABPOS);  //加载生产入库用数据集
 
                 if (vwABPAUF.View != null)
                 {
@@ -413,8 +413,12 @@ namespace WPFExcelReport
                         Row["ABPKARTGRP"] = dwFSSTAMM["FSARTGRP"];
                     }
 
-                    // An empty quantity field makes ToDecimal throw. The catch below then ends the
-                    // loop, and rows edited before it keep their changes.
+                    // An empty quantity counts as 0, so the position is still checked and booked,
+                    // with nothing added.
+                    foreach (string qty in new string[] { "ABPSOLLMENGE7", "ABPEALFM", "ABPEAKG" })
+                    {
+                        if (Row[qty].ToString() == "") Row[qty] = 0;
+                    }
                     soll_qty=System.Convert.ToDecimal(Row["ABPSOLLMENGE7"].ToString());
                     ist_qty=System.Convert.ToDecimal(Row["ABPEALFM"].ToString());
                     rest_qty=System.Convert.ToDecimal(Row["ABPEAKG"].ToString());
