@@ -192,7 +192,7 @@ namespace WPFExcelReport
            {
                if (vwABPOS.View == null) return null;
                if (SetData.ABPOS.Rows.Count == 0) return null;
-               if ((DataRowView)vwABPOS.View.CurrentItem == null) return null;
+               if (vwABPOS.View.CurrentItem == null) return null;
                return ((DataRowView)vwABPOS.View.CurrentItem).Row;
            }
        }
@@ -228,7 +228,7 @@ namespace WPFExcelReport
            get
            {
                if (vwABPAUF.View == null) return null;
-               if ((DataRowView)vwABPAUF.View.CurrentItem == null) return null;
+               if (vwABPAUF.View.CurrentItem == null) return null;
                return ((DataRowView)vwABPAUF.View.CurrentItem).Row;
            }
        }
@@ -246,7 +246,7 @@ namespace WPFExcelReport
            get
            {
                if (vwLIEFDAT.View == null) return null;
-               if ((DataRowView)vwLIEFDAT.View.CurrentItem == null) return null;
+               if (vwLIEFDAT.View.CurrentItem == null) return null;
                return ((DataRowView)vwLIEFDAT.View.CurrentItem).Row;
            }
        }
@@ -264,7 +264,7 @@ namespace WPFExcelReport
            get
            {
                if (vwFSSTAMM.View == null) return null;
-               if ((DataRowView)vwFSSTAMM.View.CurrentItem == null) return null;
+               if (vwFSSTAMM.View.CurrentItem == null) return null;
                return ((DataRowView)vwFSSTAMM.View.CurrentItem).Row;
            }
        }
@@ -301,7 +301,7 @@ namespace WPFExcelReport
                 // The row is only a query key and is never added to the table.
                 DataRow r = SetData.ABPOS.NewRow();
                 r["ABPMANDANT"] = Mandant;
-                r["ABPART"] = txtABPART.Text.ToString().Trim();
+                r["ABPART"] = txtABPART.Text.Trim();
 
                 tbABPOS = m_Data.ABPLoad(r);
                 // Cleared first so results from the previous article do not mix with the new ones.
@@ -378,7 +378,7 @@ namespace WPFExcelReport
             if (n > 0)
             {
                 SetProd.Clear();                   
-                SetProd.Merge((System.Data.DataTable)SetData.ABPOS); //更新数量
+                SetProd.Merge(SetData.ABPOS); //更新数量
                 m_Data.AB2FB(SetProd);          
             }
 
@@ -453,7 +453,7 @@ namespace WPFExcelReport
 
                 // Merged only after all rows are edited, so AB2FB sees the closing flags set
                 // above.
-                SetProd.Merge((System.Data.DataTable)SetData.ABPOS); //更新数量
+                SetProd.Merge(SetData.ABPOS); //更新数量
 
                 m_Data.AB2FB(SetProd);
 
