@@ -157,10 +157,9 @@ namespace WPFExcelReport
 
         public void ReSetEnv()
         {
-            DataSet ds = new DataSet();
             try
             {
-                ds = m_Data.LoadEnv();
+                DataSet ds = m_Data.LoadEnv();
                 
                 SetEnv.Clear();
                 SetEnv.Merge(ds);
@@ -295,7 +294,6 @@ namespace WPFExcelReport
 
         private void cmdLoad_Click(object sender, RoutedEventArgs e)
         {
-            DataSet tbABPOS = null;
             try
             {
                 // The row is only a query key and is never added to the table.
@@ -303,7 +301,7 @@ namespace WPFExcelReport
                 r["ABPMANDANT"] = Mandant;
                 r["ABPART"] = txtABPART.Text.Trim();
 
-                tbABPOS = m_Data.ABPLoad(r);
+                DataSet tbABPOS = m_Data.ABPLoad(r);
                 // Cleared first so results from the previous article do not mix with the new ones.
                 SetData.Clear();
                 SetData.Merge(tbABPOS);
